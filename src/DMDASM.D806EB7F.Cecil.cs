@@ -111,10 +111,10 @@ public static class BeatmapDataBuilder {
             }
         }
 
-        // Default environment events go in after the saved events and before the sync, so the sync
-        // covers them.
-        DefaultEnvironmentEventsFactory.InsertDefaultEnvironmentEvents(beatmapData,
-            eventBoxGroupLists, defaultEnvironmentEvents, environmentLightGroups);
+        // Without full lighting, default environment events go in before the sync, so it covers them.
+        if (!flag3)
+            DefaultEnvironmentEventsFactory.InsertDefaultEnvironmentEvents(beatmapData,
+                eventBoxGroupLists, defaultEnvironmentEvents, environmentLightGroups);
         // The sync is done before the final processing and sorting.
         eventBoxGroupLists.SyncWithBeatmapData();
         beatmapData.ProcessRemainingData();

@@ -53,14 +53,16 @@ public class BeatmapDataBuilderTests {
         Assert.Equal(["a", "b"], data.specialBasicBeatmapEventKeywords);
     }
 
-    [Fact]
-    public void BoxGroupsOfKnownLightGroupsGetTimesFromTheSyncWithDefaultEvents() {
+    [Theory]
+    [InlineData(true, 4f)]
+    [InlineData(false, 0.5f)]
+    public void BoxGroupsOfKnownLightGroupsGetTimesFromTheSyncWithDefaultEvents(bool designated, float time) {
         var map = new BeatmapSaveData();
         map.bpmEvents.Add(new() { beat = 4f, bpm = 60f });
         map.lightColorEventBoxGroups.Add(new() { beat = 6f, groupId = 1 });
         map.lightRotationEventBoxGroups.Add(new() { beat = 2f, groupId = 2 });
         var defaults = new DefaultEnvironmentEvents(new BeatmapSaveData.EventBoxGroup { beat = 1f, groupId = 1 });
-        BeatmapData data = Build(map, defaults: defaults);
-        Assert.Equal([0.5f, 4f], data.beatmapEventDatas.OfType<BeatmapEventDataBoxGroup>().Select(item => item.time));
+        BeatmapData data = Build(map, designated, defaults);
+        Assert.Equal([time], data.beatmapEventDatas.OfType<BeatmapEventDataBoxGroup>().Select(item => item.time));
     }
 }
