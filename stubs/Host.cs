@@ -27,9 +27,7 @@ public class ColorBoostBeatmapEventData : BeatmapEventData;
 public class BeatmapEventDataBoxGroup : BeatmapEventData { public float beat; }
 
 public class BPMChangeBeatmapEventData : BeatmapEventData {
-    public readonly float bpm;
-
-    public BPMChangeBeatmapEventData(float time, float bpm) => (this.time, this.bpm) = (time, bpm);
+    public BPMChangeBeatmapEventData(float time, float bpm) => this.time = time;
 }
 
 public enum BeatmapDifficulty { }
