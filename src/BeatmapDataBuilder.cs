@@ -18,15 +18,15 @@ public static class BeatmapDataBuilder {
         DefaultEnvironmentEvents defaultEnvironmentEvents,
         PlayerSpecificSettings playerSpecificSettings
     ) {
-        bool flag1 = loadingForDesignatedEnvironment ||
+        bool compatibleEnvironment = loadingForDesignatedEnvironment ||
                      beatmapSaveData.useNormalEventsAsCompatibleEvents && defaultEnvironmentEvents.isEmpty;
-        bool flag2 = playerSpecificSettings == null ||
+        bool effectsAllowed = playerSpecificSettings == null ||
                      playerSpecificSettings.GetEnvironmentEffectsFilterPreset(beatmapDifficulty) !=
                      (EnvironmentEffectsFilterPreset)10;
         // Full lighting conversion needs both: a designated or compatible environment, and a
         // filter preset other than (EnvironmentEffectsFilterPreset)10. A null
         // playerSpecificSettings never blocks it.
-        bool flag3 = flag1 & flag2;
+        bool fullLighting = compatibleEnvironment & effectsAllowed;
         BeatmapData beatmapData = new BeatmapData(4);
         // Seeds the start tempo at time -100 so it comes before every event, including one at beat
         // 0.
@@ -56,7 +56,7 @@ public static class BeatmapDataBuilder {
         dataConvertor1.AddConvertor(new BeatmapDataLoader.WaypointConvertor(beatmapTimeConvertor));
         // ProcessItem may return null, which is skipped rather than added.
         foreach (BeatmapSaveData.BeatmapSaveDataItem obj in multipleSortedListsEnumerator1) {
-            BeatmapObjectData item = dataConvertor1.ProcessItem((object)obj);
+            BeatmapObjectData item = dataConvertor1.ProcessItem(obj);
             if (item != null)
                 beatmapData.AddBeatmapObjectData(item);
         }
@@ -69,7 +69,7 @@ public static class BeatmapDataBuilder {
         dataConvertor2.AddConvertor(new BeatmapDataLoader.RotationEventConvertor(beatmapTimeConvertor));
         // With full lighting, basic events go through the keyword filter; otherwise they and color
         // boosts use the default conversion.
-        if (flag3) {
+        if (fullLighting) {
             dataConvertor2.AddConvertor(
                 new BeatmapDataLoader.BasicEventConvertor(beatmapTimeConvertor, specialEventsFilter)
             );
@@ -89,7 +89,7 @@ public static class BeatmapDataBuilder {
                 beatmapSaveData.basicBeatmapEvents, beatmapSaveData.colorBoostBeatmapEvents,
                 beatmapSaveData.rotationEvents);
         foreach (BeatmapSaveData.BeatmapSaveDataItem obj in multipleSortedListsEnumerator2) {
-            BeatmapEventData item = dataConvertor2.ProcessItem((object)obj);
+            BeatmapEventData item = dataConvertor2.ProcessItem(obj);
             if (item != null)
                 beatmapData.InsertBeatmapEventData(item);
         }
@@ -99,7 +99,7 @@ public static class BeatmapDataBuilder {
             new BeatmapEventDataBoxGroupLists(beatmapData, beatmapTimeConvertor, false);
         // Light event box groups are read only with full lighting; otherwise the box group lists
         // stay empty until default environment events are added.
-        if (flag3) {
+        if (fullLighting) {
             var eventBoxGroupConvertor = new BeatmapDataLoader.EventBoxGroupConvertor(environmentLightGroups);
             var multipleSortedListsEnumerator3 = new MultipleSortedListsEnumerator<BeatmapSaveData.EventBoxGroup>(
                 beatmapSaveData.lightColorEventBoxGroups, beatmapSaveData.lightRotationEventBoxGroups,
@@ -112,7 +112,7 @@ public static class BeatmapDataBuilder {
         }
 
         // Without full lighting, default environment events go in before the sync, so it covers them.
-        if (!flag3)
+        if (!fullLighting)
             DefaultEnvironmentEventsFactory.InsertDefaultEnvironmentEvents(beatmapData,
                 eventBoxGroupLists, defaultEnvironmentEvents, environmentLightGroups);
         // The sync is done before the final processing and sorting.
